@@ -5,6 +5,16 @@ using System.Runtime.InteropServices;
 
 namespace Shell32
 {
+    [Guid("D8F015C0-C278-11CE-A49E-444553540000")]
+    [TypeIdentifier]
+    [ComImport]
+    public interface Shell
+    {
+        [DispId(0x60020002)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        Folder NameSpace([In][MarshalAs(UnmanagedType.Struct)] object vDir);
+    }
+
     [TypeIdentifier]
     [Guid("BBCBDE60-C3FF-11CE-8350-444553540000")]
     [DefaultMember("Title")]
@@ -27,6 +37,14 @@ namespace Shell32
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(0x60030001)]
         dynamic ExtendedProperty([In][MarshalAs(UnmanagedType.BStr)] string bstrPropName);
+    }
+
+    [Guid("FAC32C80-CBE4-11CE-8350-444553540000")]
+    [DefaultMember("Name")]
+    [TypeIdentifier]
+    [ComImport]
+    public interface FolderItem
+    {
     }
 
     [Guid("744129E0-CBE5-11CE-8350-444553540000")]
