@@ -38,7 +38,7 @@ namespace TVLister.Tests
             Directory.CreateDirectory(Path.Combine(dir, "sub"));
             string tv = " -metadata WM/WMRVEncodeTime=\"2010-05-01 20:00:00\" -metadata WM/MediaOriginalBroadcastDateTime=2009-01-02T03:04:05Z -metadata WM/WMRVHDContent=true";
             Record(Path.Combine(dir, "1.wtv"), "wtv", "-metadata title=Zed -metadata WM/SubTitleDescription=\"Last one\"");
-            Record(Path.Combine(dir, "2.wtv"), "wtv", "-metadata title=\"Alpha & Omega\" -metadata WM/SubTitle=\"First Ep\" -metadata WM/SubTitleDescription=\"It starts\"" + tv);
+            Record(Path.Combine(dir, "2.wtv"), "wtv", "-metadata title=\"Alpha & Omega\" -metadata WM/SubTitle=\"First <Ep>\" -metadata WM/SubTitleDescription=\"It <i>starts</i>\"" + tv);
             Record(Path.Combine(dir, "3.dvr-ms"), "asf", "-metadata title=\"Alpha & Omega\" -metadata WM/SubTitle=\"Second Ep\"" + tv);
             Record(Path.Combine(dir, "untitled.wtv"), "wtv", "");
             Record(Path.Combine(dir, "5.wmv"), "asf", "-metadata title=Other");
@@ -49,12 +49,12 @@ namespace TVLister.Tests
             Directory.Delete(dir, true);
 
             Assert.Contains(string.Join(Environment.NewLine, new string[] {
-                "<h2><a href='http://www.imdb.com/find?s=tt&q=Alpha+%26+Omega'>Alpha & Omega</a></h2>",
+                "<h2><a href='http://www.imdb.com/find?s=tt&q=Alpha+%26+Omega'>Alpha &amp; Omega</a></h2>",
                 "<div class='eps'>",
                 "<div class='one'>",
-                "<strong><a href='http://www.imdb.com/find?s=ep&q=First+Ep'>First Ep</a></strong><br />",
+                "<strong><a href='http://www.imdb.com/find?s=ep&q=First+%3cEp%3e'>First &lt;Ep&gt;</a></strong><br />",
                 "<em>" + Path.Combine(dir, "2.wtv") + "</em>",
-                "<div class='desc'>It starts</div>",
+                "<div class='desc'>It &lt;i&gt;starts&lt;/i&gt;</div>",
                 "</div>",
                 "<div class='one'>",
                 "<strong><a href='http://www.imdb.com/find?s=ep&q=Second+Ep'>Second Ep</a></strong><br />",

@@ -127,7 +127,7 @@ namespace TVLister
             foreach (KeyValuePair<string, List<WTV>> kp in shows)
             {
                 List<WTV> eps = kp.Value;
-                bui.AppendLine("<h2><a href='http://www.imdb.com/find?s=tt&q=" + HttpUtility.UrlEncode(kp.Key) + "'>" + kp.Key + "</a></h2>");
+                bui.AppendLine("<h2><a href='http://www.imdb.com/find?s=tt&q=" + HttpUtility.UrlEncode(kp.Key) + "'>" + HttpUtility.HtmlEncode(kp.Key) + "</a></h2>");
                 bui.AppendLine("<div class='eps'>");
                 foreach (WTV e in eps)
                 {
@@ -141,7 +141,7 @@ namespace TVLister
                         bui.AppendLine(ImdbEpSearch(e.SubTitle));
                     }
                     bui.AppendLine("<em>" + e.Path + "</em>");
-                    bui.AppendLine("<div class='desc'>" + e.Desc + "</div>");
+                    bui.AppendLine("<div class='desc'>" + HttpUtility.HtmlEncode(e.Desc) + "</div>");
                     bui.AppendLine("</div>");
                 }
                 bui.AppendLine("</div>");
@@ -159,7 +159,7 @@ namespace TVLister
         private static string ImdbEpSearch(string title)
         {
             return 
-            "<strong><a href='http://www.imdb.com/find?s=ep&q=" + HttpUtility.UrlEncode(title) + "'>" + title + "</a></strong><br />";
+            "<strong><a href='http://www.imdb.com/find?s=ep&q=" + HttpUtility.UrlEncode(title) + "'>" + HttpUtility.HtmlEncode(title) + "</a></strong><br />";
         }
     }
 }
