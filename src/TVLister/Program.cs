@@ -51,9 +51,8 @@ namespace TVLister
             Shell32.Shell sh;
 
             Shell32.Folder dir;
-            Type shellType = null;
 
-            shellType = Type.GetType("Shell32.ShellClass") ?? Type.GetTypeFromCLSID(new Guid("13709620-C279-11CE-A49E-444553540000"));
+            Type shellType = Type.GetType("Shell32.ShellClass") ?? Type.GetTypeFromCLSID(new Guid("13709620-C279-11CE-A49E-444553540000"));
             sh = (Shell32.Shell)Activator.CreateInstance(shellType);
 
             string fPath = null;
